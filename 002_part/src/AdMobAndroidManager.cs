@@ -1,0 +1,7 @@
+using UnityEngine;
+using System;
+
+[AddComponentMenu("AdMob/Obsolete/Android/AdMob Android Manager")]
+public class AdMobAndroidManager : MonoBehaviour
+{
+}

@@ -1,0 +1,7 @@
+using System;
+using UnityEngine;
+
+[AddComponentMenu("AdMob/Obsolete/AdMob UI Manager")]
+public class AdMobUIManager : MonoBehaviour
+{
+}
