@@ -863,14 +863,14 @@ public class Controller : MonoBehaviour
         yield return new WaitForSeconds(3);
         lcd.StopGlow();
         if (finishedLevels >= 30)
-            DataManager.Achievement(DataManager.Achievements.ArcadeScore10 + (int)maxGenDifficulty);
+            DataManager.Achievement(DataManager.Achievements.Arcade_PieceOfAddition + (int)maxGenDifficulty);
         int prevHighscore = DataManager.GetMaxArcadeLevels((int)maxGenDifficulty);
         if (finishedLevels > prevHighscore)
         {
             DataManager.SetMaxArcadeLevels(maxGenDifficulty, finishedLevels);
             Message.AchievementSfx();
             Message.Show("HighScore", "f00", finishedLevels + " levels solved", "<color=#f00>New HighScore!</color> Previous: " + prevHighscore + " levels");
-            SocialSystem.SubmitBoard(DataManager.Boards.ArcadeScore10 + maxGenDifficulty, finishedLevels);
+            SocialSystem.SubmitBoard(DataManager.Boards.ArcadeEasiest + maxGenDifficulty, finishedLevels);
         }
         else
         {
@@ -980,6 +980,8 @@ public class Controller : MonoBehaviour
         background.renderer.material.color = Color.Lerp(new Color(0.1f, 0.1f, 0.1f), Color.white, statShowLerp);
 
 		//Level Editor code
+		if(mode == GameMode.Menu && currentMenu == Menus.MainMenu && !Busy && Input.GetKeyDown(KeyCode.F2))
+			RunLevelEditor();
 		if(LevelEditing && mode != GameMode.LevelEditor_PickingButtons && Input.GetKeyDown(KeyCode.Return))
 		{
 			mode = GameMode.LevelEditor_PickingButtons;

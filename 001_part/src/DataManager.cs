@@ -638,7 +638,7 @@ public static class DataManager
 			if(GetTotalEndlessLevels(currentDifficulty) >= 25)
 				Achievement((Achievements)((int)Achievements.Endless_Rookie + currentDifficulty));
 		}
-		else if(Controller.gameType == Controller.GameType.CasualProgress)
+		else if(Controller.gameType == Controller.GameType.CasualRegular)
 		{
 
 			// Level indices are zero-based here: 4 is the fifth level, matching "Complete first 5

@@ -388,7 +388,7 @@ public class LevelGenerator {
 					}
 				
 					path.Add (new PathRecord (x, y, Random.Range (0f, 1f) < 0.2f ? 
-					                          PathPoint.PathPointTypes.PressEmpty : PathPoint.PathPointTypes.Press, 0, currentPathID));
+					                          PathPoint.PathPointTypes.PressEmpty : PathPoint.PathPointTypes.PressFull, 0, currentPathID));
 				
 					int usePaID = -1;
 				

@@ -1,0 +1,5 @@
+// Stands in for the ad service.
+public static class Ad
+{
+	public static bool blockAd;
+}
