@@ -38,7 +38,7 @@ public class Button : MonoBehaviour
 	public void Press()
 	{
 		pulse = 0;
-		ParticleEffect.EmitCircle(renderer != null ? renderer.material.color : Color.white, transform.position, 20);
+		ParticleEffect.EmitCircle(renderer.material.color, transform.position, 20);
 		if (Special || Controller.mode != Controller.GameMode.InGame)
 			Controller.SpecialButton(func);
 		else if (func >= Calculator.Function.swap_h && func <= Calculator.Function.rotate_ccw)

@@ -207,7 +207,7 @@ public class PathControl : MonoBehaviour
 		string result = Calculator.Finish();
 		Controller.ExpressionMessage = "= " + result;
 		float value;
-		if (float.TryParse(result, out value))
+		if (float.TryParse(result, out value) && float.IsFinite(value))
 			DataManager.SumOfAllResults += value;
 
 		if (result == Controller.target)

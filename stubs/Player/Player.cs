@@ -26,9 +26,11 @@ public static class Player
 		return obj;
 	}
 
-	static Button SideButton(Calculator.Function func, float x, float y)
+	// A side button beside the grid, where the cell x,y would lie, so that `click x y` reaches it.
+	static Button SideButton(Calculator.Function func, int x, int y)
 	{
-		GameObject obj = Make(func.ToString(), calculator, x, y);
+		GameObject obj = Make(func.ToString(), calculator);
+		obj.transform.position = buttons.Pos(new Vector2(x, y));
 		obj.layer = 8;
 		obj.transform.localScale = Vector3.one * 1.2f;
 		obj.AddComponent<Renderer>();
@@ -73,10 +75,10 @@ public static class Player
 		pathControl.buttons = controls.buttons = controller.buttons = buttons;
 		controller.pathControl = pathControl;
 		controller.calculator = calculator;
-		controls.confirmButton = SideButton(Calculator.Function.special_OK, 8.6f, -6);
-		controls.backButton = SideButton(Calculator.Function.special_back, 8.6f, -3.5f);
-		controls.leftButton = SideButton(Calculator.Function.special_left, -8.6f, -6);
-		controls.rightButton = SideButton(Calculator.Function.special_right, -8.6f, -3.5f);
+		controls.confirmButton = SideButton(Calculator.Function.special_OK, 12, 5);
+		controls.backButton = SideButton(Calculator.Function.special_back, 12, 3);
+		controls.leftButton = SideButton(Calculator.Function.special_left, -2, 5);
+		controls.rightButton = SideButton(Calculator.Function.special_right, -2, 3);
 
 		controller.background = Make("Background", null, 0, 0, 20);
 		controller.background.AddComponent<Renderer>();

@@ -12,9 +12,7 @@ namespace UnityEngine
 			this.y = y;
 		}
 
-		public static Vector2 zero { get { return new Vector2(0, 0); } }
 		public static Vector2 one { get { return new Vector2(1, 1); } }
-		public float magnitude { get { return (float)System.Math.Sqrt(x * x + y * y); } }
 
 		public static Vector2 Lerp(Vector2 a, Vector2 b, float t)
 		{
@@ -25,16 +23,10 @@ namespace UnityEngine
 		public static Vector2 operator +(Vector2 a, Vector2 b) { return new Vector2(a.x + b.x, a.y + b.y); }
 		public static Vector2 operator -(Vector2 a, Vector2 b) { return new Vector2(a.x - b.x, a.y - b.y); }
 		public static Vector2 operator *(Vector2 a, float d) { return new Vector2(a.x * d, a.y * d); }
-		public static Vector2 operator /(Vector2 a, float d) { return new Vector2(a.x / d, a.y / d); }
 		public static bool operator ==(Vector2 a, Vector2 b) { return a.x == b.x && a.y == b.y; }
 		public static bool operator !=(Vector2 a, Vector2 b) { return !(a == b); }
 		public static implicit operator Vector3(Vector2 v) { return new Vector3(v.x, v.y, 0); }
 		public static implicit operator Vector2(Vector3 v) { return new Vector2(v.x, v.y); }
-
-		public override string ToString()
-		{
-			return "(" + x + ", " + y + ")";
-		}
 	}
 
 	public struct Vector3
@@ -52,12 +44,10 @@ namespace UnityEngine
 		public static Vector3 one { get { return new Vector3(1, 1, 1); } }
 		public static Vector3 left { get { return new Vector3(-1, 0, 0); } }
 		public static Vector3 down { get { return new Vector3(0, -1, 0); } }
-		public static Vector3 up { get { return new Vector3(0, 1, 0); } }
 		public static Vector3 right { get { return new Vector3(1, 0, 0); } }
 		public static Vector3 forward { get { return new Vector3(0, 0, 1); } }
 
 		public float sqrMagnitude { get { return x * x + y * y + z * z; } }
-		public float magnitude { get { return (float)System.Math.Sqrt(sqrMagnitude); } }
 
 		public static Vector3 Lerp(Vector3 a, Vector3 b, float t)
 		{
@@ -68,15 +58,8 @@ namespace UnityEngine
 		public static Vector3 operator +(Vector3 a, Vector3 b) { return new Vector3(a.x + b.x, a.y + b.y, a.z + b.z); }
 		public static Vector3 operator -(Vector3 a, Vector3 b) { return new Vector3(a.x - b.x, a.y - b.y, a.z - b.z); }
 		public static Vector3 operator *(Vector3 a, float d) { return new Vector3(a.x * d, a.y * d, a.z * d); }
-		public static Vector3 operator *(float d, Vector3 a) { return a * d; }
-		public static Vector3 operator /(Vector3 a, float d) { return new Vector3(a.x / d, a.y / d, a.z / d); }
 		public static bool operator ==(Vector3 a, Vector3 b) { return a.x == b.x && a.y == b.y && a.z == b.z; }
 		public static bool operator !=(Vector3 a, Vector3 b) { return !(a == b); }
-
-		public override string ToString()
-		{
-			return "(" + x + ", " + y + ", " + z + ")";
-		}
 	}
 
 	public struct Color
@@ -95,11 +78,9 @@ namespace UnityEngine
 		public static Color black { get { return new Color(0, 0, 0); } }
 		public static Color red { get { return new Color(1, 0, 0); } }
 		public static Color green { get { return new Color(0, 1, 0); } }
-		public static Color blue { get { return new Color(0, 0, 1); } }
 		public static Color cyan { get { return new Color(0, 1, 1); } }
 		public static Color magenta { get { return new Color(1, 0, 1); } }
 		public static Color yellow { get { return new Color(1, 0.92f, 0.016f); } }
-		public static Color gray { get { return new Color(0.5f, 0.5f, 0.5f); } }
 
 		public static Color Lerp(Color a, Color b, float t)
 		{
@@ -113,21 +94,16 @@ namespace UnityEngine
 		public static float Max(float a, float b) { return a > b ? a : b; }
 		public static int Max(int a, int b) { return a > b ? a : b; }
 		public static float Min(float a, float b) { return a < b ? a : b; }
-		public static int Min(int a, int b) { return a < b ? a : b; }
 		public static float Abs(float f) { return System.Math.Abs(f); }
 		public static float Sign(float f) { return f >= 0 ? 1 : -1; }
 		public static float Pow(float f, float p) { return (float)System.Math.Pow(f, p); }
 		public static float Ceil(float f) { return (float)System.Math.Ceiling(f); }
 		public static float Sin(float f) { return (float)System.Math.Sin(f); }
-		public static float Cos(float f) { return (float)System.Math.Cos(f); }
-		public static float Floor(float f) { return (float)System.Math.Floor(f); }
-		public static int FloorToInt(float f) { return (int)System.Math.Floor(f); }
 		public const float PI = (float)System.Math.PI;
 		public static float Clamp01(float f) { return Clamp(f, 0, 1); }
 		public static float Clamp(float f, float min, float max) { return f < min ? min : f > max ? max : f; }
 		public static int Clamp(int i, int min, int max) { return i < min ? min : i > max ? max : i; }
 		public static int RoundToInt(float f) { return (int)System.Math.Round(f); }
-		public static float Lerp(float a, float b, float t) { return a + (b - a) * Clamp01(t); }
 
 		public static float SmoothStep(float from, float to, float t)
 		{
@@ -154,11 +130,6 @@ namespace UnityEngine
 		public static float Range(float min, float max)
 		{
 			return min + (max - min) * (float)(random.Next() / (double)(int.MaxValue - 1));
-		}
-
-		public static float value
-		{
-			get { return Range(0f, 1f); }
 		}
 	}
 }

@@ -60,11 +60,6 @@ namespace UnityEngine
 
 		public Transform transform { get; private set; }
 
-		public bool activeSelf
-		{
-			get { return active; }
-		}
-
 		internal bool activeInHierarchy
 		{
 			get { return active && !Dead && (transform.parent == null || transform.parent.gameObject.activeInHierarchy); }
