@@ -188,7 +188,7 @@ public static class Player
 		return Regex.Replace(text.GetComponent<TextMesh>().text, "<[^>]*>", string.Empty);
 	}
 
-	static string LCD(string name)
+	static string LcdText(string name)
 	{
 		return Plain(lcd.Find(name).Find("Normal"));
 	}
@@ -198,10 +198,10 @@ public static class Player
 	{
 		StringBuilder s = new StringBuilder();
 		s.AppendLine("== " + Time.time.ToString("F1", CultureInfo.InvariantCulture) + " s, " + Controller.mode);
-		s.AppendLine("Target: " + LCD("Target") + " | Message: " + LCD("Message") + " | Speed: " + LCD("Speed"));
-		s.AppendLine(LCD("Expression").TrimEnd('\n'));
-		if (LCD("StatText").Length > 0)
-			s.AppendLine(LCD("StatText").TrimEnd('\n'));
+		s.AppendLine("Target: " + LcdText("Target") + " | Message: " + LcdText("Message") + " | Speed: " + LcdText("Speed"));
+		s.AppendLine(LcdText("Expression").TrimEnd('\n'));
+		if (LcdText("StatText").Length > 0)
+			s.AppendLine(LcdText("StatText").TrimEnd('\n'));
 		List<string> cells = new List<string>();
 		for (int y = 0; y < Buttons.hButtons; y++)
 			for (int x = 0; x < Buttons.wButtons; x++)
@@ -237,8 +237,17 @@ public static class Player
 				PlayerPrefs.path = args[i + 1];
 		Build();
 		string line;
-		while ((line = Console.ReadLine()) != null && Execute(line))
+		bool running = true;
+		while (running && (line = Console.ReadLine()) != null)
 		{
+			try
+			{
+				running = Execute(line);
+			}
+			catch (FormatException)
+			{
+				output.WriteLine("not a number in: " + line);
+			}
 		}
 		output.WriteLine(Screen());
 	}

@@ -68,10 +68,19 @@ namespace UnityEngine
 		static bool loaded;
 		static int frame;
 
-		internal static object Call(MonoBehaviour behaviour, string methodName)
+		// Like the engine, an exception in a script is logged and the frame goes on.
+		internal static object Call(MonoBehaviour behaviour, string methodName, params object[] args)
 		{
 			MethodInfo method = behaviour.GetType().GetMethod(methodName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-			return method == null ? null : method.Invoke(behaviour, null);
+			try
+			{
+				return method == null ? null : method.Invoke(behaviour, args.Length == 0 ? null : args);
+			}
+			catch (TargetInvocationException e)
+			{
+				Debug.Log(e.InnerException);
+				return null;
+			}
 		}
 
 		internal static void Added(Component component)
@@ -96,8 +105,16 @@ namespace UnityEngine
 
 		static bool Advance(Coroutine c)
 		{
-			if (c.done || !c.routine.MoveNext())
+			try
+			{
+				if (c.done || !c.routine.MoveNext())
+					return false;
+			}
+			catch (System.Exception e)
+			{
+				Debug.Log(e);
 				return false;
+			}
 			WaitForSeconds wait = c.routine.Current as WaitForSeconds;
 			c.resumeAt = wait == null ? 0 : Time.time + wait.seconds;
 			c.frame = frame;

@@ -1,7 +1,6 @@
 // Stands in for the Unity engine: objects, components and transforms, with only the members the
 // game's scripts call. Positions are kept without rotation or scale applied to children.
 using System.Collections.Generic;
-using System.Reflection;
 
 namespace UnityEngine
 {
@@ -95,11 +94,8 @@ namespace UnityEngine
 		public void SendMessage(string methodName, object value)
 		{
 			foreach (Component c in components.ToArray())
-			{
-				MethodInfo method = c.GetType().GetMethod(methodName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-				if (c is MonoBehaviour && method != null)
-					method.Invoke(c, new object[] { value });
-			}
+				if (c is MonoBehaviour)
+					PlayerLoop.Call((MonoBehaviour)c, methodName, value);
 		}
 	}
 

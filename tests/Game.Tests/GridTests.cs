@@ -80,6 +80,20 @@ public class GridTests
 	}
 
 	[Fact]
+	public void HidingLetsGoOfTheButtonBeingDragged()
+	{
+		Ring(F.num9, 6, 3, "........");
+		Scene.Run("click 6 3");
+		Input.Set("mouse0", true);
+		Scene.Run("wait 0.1");
+		Assert.Null(b.buttons[6, 3]);
+		b.HideButtons();
+		Input.Set("mouse0", false);
+		Scene.Run("wait 0.5");
+		Assert.Null(b.buttons[6, 3]);
+	}
+
+	[Fact]
 	public void HiddenLevelLeavesRoomForMenuButtonsAndComesBack()
 	{
 		Ring(F.rotate_cw, 1, 1, "12345678");
