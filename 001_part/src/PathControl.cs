@@ -8,7 +8,7 @@ public class PathControl : MonoBehaviour
 	public static float delay;
 
 	public Buttons buttons;
-	public List<List<PathRecord>> points;
+	public List<List<PathRecord>> points = new List<List<PathRecord>>();
 	public bool pointsAdded;
 
 	bool running;

@@ -117,4 +117,13 @@ public class PathRunTests
 		Assert.Matches(@"(?m)^= 7\r?$", s);
 		Assert.False(Controller.Busy);
 	}
+
+	[Fact]
+	public void RunBeforeAnyPathIsSetGivesNoInput()
+	{
+		Scene.ToMainMenu();
+		string s = Scene.Run("key F2", "wait 1", "key Return", "wait 1", "button Confirm", "button Confirm", "wait 3");
+		Assert.Matches(@"(?m)^= No Input\r?$", s);
+		Assert.False(Controller.Busy);
+	}
 }
