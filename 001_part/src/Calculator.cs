@@ -118,7 +118,7 @@ public static class Calculator
 		}
 		lastResult = result;
 		double value;
-		if (double.TryParse(result, out value))
+		if (double.TryParse(result, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out value))
 			Ans = value;
 		return result;
 	}

@@ -1117,7 +1117,8 @@ public class Controller : MonoBehaviour
         LevelData lvl = new LevelData();
         lvl.buttons = all;
         lvl.points = levelPathRecords;
-		return "\"T;" + Calculator.lastResult + "|" + lvl.EncodeLevelData() + "\"";
+        lvl.target = Calculator.lastResult;
+		return "\"" + lvl.EncodeLevelData() + "\"";
     }
 
 	public static void ActionPrompt()

@@ -178,7 +178,7 @@ public class Controls : MonoBehaviour
         }
 
         //Quick combat move
-        if (Controller.Busy && Controller.mode == Controller.GameMode.InGame && BPressed)
+        if (Controller.Busy && ActionCount <= 0 && Controller.mode == Controller.GameMode.InGame && BPressed)
         {
             grabbedButton = Grab(cursorPos);
             if (grabbedButton != null)

@@ -42,7 +42,7 @@ public class LevelData {
 	
 	public string EncodeLevelData ()
 	{
-		string result = string.Empty;
+		string result = "T;" + target + "|";
 		foreach (ButtonRecord button in buttons) {
 			result += "BR;-1;-1;" + ((int)button.function - 1) + ";" + button.pathID + "|";
 		}

@@ -187,7 +187,7 @@ public class LevelGenerator {
 			foreach (KeyValuePair<int, GenConfig> item in configs) {
 				current += item.Key;
 			
-				if (current >= rand) {
+				if (current > rand) {
 					return GenerateLevel(item.Value);
 				}
 			}

@@ -17,6 +17,7 @@ public class Message : MonoBehaviour
     public static bool hide;
     public static void Show(string type, string hexColor, string name, string description, bool autoHide = true)
     {
+        thisobj.StopAllCoroutines();
         thisobj.StartCoroutine(thisobj.ShowCoroutine(type, hexColor, name, description, autoHide));
     }
     public static void AchievementSfx()

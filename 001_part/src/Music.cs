@@ -29,6 +29,7 @@ public class Music : MonoBehaviour
 
     public static void Refresh()
     {
+        thisobj.StopAllCoroutines();
         thisobj.StartCoroutine(thisobj.RefreshCo());
     }
 

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 
 public static class Parser
 {
@@ -156,7 +157,7 @@ public static class Parser
             {
                 parenth--;
                 if (parenth == 0)
-                    expr += " " + Evaluate(expression.Substring(start + 1, i - start - 1)).Replace('-', '_') + " ";
+                    expr += " " + double.Parse(Evaluate(expression.Substring(start + 1, i - start - 1)), CultureInfo.InvariantCulture).ToString("F99", CultureInfo.InvariantCulture).Replace('-', '_') + " ";
                 else if (parenth < 0)
                     throw new Exception("Syntax Error!");
             }
@@ -190,7 +191,7 @@ public static class Parser
                     word += ch;
                 else
                 {
-                    tokens.Add(new Token(double.Parse(word)));
+                    tokens.Add(new Token(double.Parse(word, CultureInfo.InvariantCulture)));
                     number = false;
                     i--;
                 }
@@ -235,6 +236,6 @@ public static class Parser
                 throw new Exception("Syntax Error");
             level++;
         }
-        return tokens[0].NumValue.ToString();
+        return tokens[0].NumValue.ToString(CultureInfo.InvariantCulture);
     }
 }

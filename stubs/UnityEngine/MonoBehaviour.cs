@@ -26,6 +26,13 @@ namespace UnityEngine
 				if (c.owner == this && c.name == methodName)
 					c.done = true;
 		}
+
+		public void StopAllCoroutines()
+		{
+			foreach (Coroutine c in PlayerLoop.routines)
+				if (c.owner == this)
+					c.done = true;
+		}
 	}
 
 	public sealed class Coroutine

@@ -1,3 +1,4 @@
+using System.Globalization;
 using Xunit;
 using F = Calculator.Function;
 
@@ -32,6 +33,21 @@ public class CalculatorTests
 	public void SyntaxErrorIsReported(params F[] functions)
 	{
 		Assert.Equal("Syntax Error!", Enter(functions));
+	}
+
+	[Fact]
+	public void DecimalResultsReadTheSameInACommaCulture()
+	{
+		CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+		try
+		{
+			Assert.Equal("1.5", Enter(F.leftP, F.num1, F.div_op, F.num2, F.rightP, F.add_op, F.num1));
+			Assert.Equal(1.5, Calculator.Ans);
+		}
+		finally
+		{
+			CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
+		}
 	}
 
 	[Fact]

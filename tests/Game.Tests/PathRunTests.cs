@@ -113,6 +113,9 @@ public class PathRunTests
 		Level("PR;4;2;2;2;0|PR;5;2;0;0;0", "0", (F.num7, 0, 4, -1), (F.num8, 1, 4, -1));
 		Scene.Run("button Confirm", "wait 0.5", "drag 0 4 5 2", "wait 1");
 		Assert.True(Controller.Busy);
+		// a side button clicked while the run waits is pressed once: one step slower, then back
+		Assert.Contains("Speed: MEDIUM", Scene.Run("click -2 5", "wait 0.5"));
+		Assert.Contains("Speed: FAST", Scene.Run("click -2 3", "wait 0.5"));
 		string s = Scene.Run("drag 1 4 6 2", "wait 3");
 		Assert.Matches(@"(?m)^= 7\r?$", s);
 		Assert.False(Controller.Busy);

@@ -32,7 +32,7 @@ public class RulesTests
 		Assert.Equal(new[] { "4,2", "5,2", "6,2" }, level.points[0].ConvertAll(p => p.x + "," + p.y));
 		Assert.All(level.points[0], p => Assert.Equal(PathPoint.PathPointTypes.PressEmpty, p.type));
 		Assert.Equal(3, level.points.ConvertAll(p => p.Count).Sum());
-		Assert.Equal(Levels.levels[0].Substring("T;2|".Length), level.EncodeLevelData());
+		Assert.Equal(Levels.levels[0], level.EncodeLevelData());
 	}
 
 	// The first buttons, one a real point in path order, spell the expression whose value is the target.
