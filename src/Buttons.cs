@@ -9,7 +9,7 @@ public class Buttons : MonoBehaviour
 
 	public Button[,] buttons = new Button[wButtons, hButtons];
 	public PathPoint[,] pathPoints = new PathPoint[wButtons, hButtons];
-	public Vector2 highlightCoordiantes = Vector2.one * -1;
+	public Vector2 highlightCoordinates = Vector2.one * -1;
 	public bool buttonsHidden = true;
 	public bool buttonsMoved
 	{
@@ -47,8 +47,8 @@ public class Buttons : MonoBehaviour
 
 	void Update()
 	{
-		highlight.gameObject.SetActive(highlightCoordiantes.x >= 0);
-		highlight.position = Pos(highlightCoordiantes) + new Vector3(0, 0, 0.5f);
+		highlight.gameObject.SetActive(highlightCoordinates.x >= 0);
+		highlight.position = Pos(highlightCoordinates) + new Vector3(0, 0, 0.5f);
 	}
 
 	public Vector3 Pos(Vector2 cell)

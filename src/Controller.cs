@@ -1057,7 +1057,7 @@ public class Controller : MonoBehaviour
 
 			if(PathRecordBuilding)
 			{
-				buttons.highlightCoordiantes = mousePos;
+				buttons.highlightCoordinates = mousePos;
 				if(Input.GetMouseButtonDown(0))
 				{
 					PathPoint.PathPointTypes type = PathPoint.PathPointTypes.PressEmpty;

@@ -117,27 +117,27 @@ public class Controls : MonoBehaviour
         cursor.transform.position = new Vector3(cursor.transform.position.x, cursor.transform.position.y, -9);
 
         //Handle movement
-        bool combatMove = false;
+        bool directionMove = false;
         if (Controller.mode == Controller.GameMode.InGame || Controller.mode == Controller.GameMode.Typing)
         {
             if (BLeft)
             {
-                combatMove = true;
+                directionMove = true;
                 selectedButtonIndex += new Vector2(-1, 0);
             }
             if (BRight)
             {
-                combatMove = true;
+                directionMove = true;
                 selectedButtonIndex += new Vector2(1, 0);
             }
             if (BUp)
             {
-                combatMove = true;
+                directionMove = true;
                 selectedButtonIndex += new Vector2(0, -1);
             }
             if (BDown)
             {
-                combatMove = true;
+                directionMove = true;
                 selectedButtonIndex += new Vector2(0, 1);
             }
         }
@@ -163,7 +163,7 @@ public class Controls : MonoBehaviour
         selectedButtonIndex = new Vector2(Mathf.Clamp(selectedButtonIndex.x, 0, Buttons.wButtons - 1), Mathf.Clamp(selectedButtonIndex.y, 0, Buttons.hButtons - 1));
 
         //Animate the cursor
-        if (combatMove)
+        if (directionMove)
         {
             sourceCursorPos = cursorPos;
             targetCursorPos = cam.WorldToViewportPoint(buttons.Pos(selectedButtonIndex));
@@ -177,7 +177,7 @@ public class Controls : MonoBehaviour
             backButton.Press();
         }
 
-        //Quick combat move
+        //Speed buttons while the game is busy
         if (Controller.Busy && ActionCount <= 0 && Controller.mode == Controller.GameMode.InGame && BPressed)
         {
             grabbedButton = Grab(cursorPos);
@@ -238,27 +238,27 @@ public class Controls : MonoBehaviour
         {
             if (BPress)
             {
-                Vector3 screenPos = cam.ViewportToWorldPoint(cursorPos);
-                buttons.highlightCoordiantes = buttons.Fit(screenPos);
-                grabbedButton.transform.position = new Vector3(screenPos.x, screenPos.y, grabbedButton.transform.position.z);
+                Vector3 worldPos = cam.ViewportToWorldPoint(cursorPos);
+                buttons.highlightCoordinates = buttons.Fit(worldPos);
+                grabbedButton.transform.position = new Vector3(worldPos.x, worldPos.y, grabbedButton.transform.position.z);
             }
             else
             {
-                Vector3 screenPos = cam.ViewportToWorldPoint(cursorPos);
+                Vector3 worldPos = cam.ViewportToWorldPoint(cursorPos);
                 grabbedButton.Grabbed = false;
-                if (buttons.Empty(buttons.Fit(screenPos)))
+                if (buttons.Empty(buttons.Fit(worldPos)))
                 {
-                    grabbedButton.AnimTo(buttons.Pos(buttons.Fit(screenPos)));
+                    grabbedButton.AnimTo(buttons.Pos(buttons.Fit(worldPos)));
                 }
                 else
                 {
-                    Vector2 eidx = buttons.Fit(screenPos);
-                    Button enemyButton = buttons.buttons[(int)eidx.x,(int)eidx.y];
-                    if (enemyButton != null)
+                    Vector2 otherIndex = buttons.Fit(worldPos);
+                    Button otherButton = buttons.buttons[(int)otherIndex.x,(int)otherIndex.y];
+                    if (otherButton != null)
                     {
-                        buttons.MoveButton(buttons.Fit(screenPos), buttons.Fit(origPos), false);
-                        buttons.PlaceButton(enemyButton);
-                        grabbedButton.AnimTo(buttons.Pos(buttons.Fit(screenPos)));
+                        buttons.MoveButton(buttons.Fit(worldPos), buttons.Fit(origPos), false);
+                        buttons.PlaceButton(otherButton);
+                        grabbedButton.AnimTo(buttons.Pos(buttons.Fit(worldPos)));
 
                     }
                     else
@@ -266,7 +266,7 @@ public class Controls : MonoBehaviour
                 }
 
                 buttons.PlaceButton(grabbedButton);
-                buttons.highlightCoordiantes = Vector2.one * -1;
+                buttons.highlightCoordinates = Vector2.one * -1;
                 grabbedButton = null;
                 ActionCount--;
             }
