@@ -634,7 +634,7 @@ public class Controller : MonoBehaviour
                     default:
                         if (func >= Calculator.Function.num0 && func <= Calculator.Function.num9)
                         {
-                            thisobj.selectedItem = (int)func - (int)Calculator.Function.num0 - 1; //-1 because of the receding number in the beginning
+                            thisobj.selectedItem = func - Calculator.Function.num0 - 1; //-1 because of the receding number in the beginning
                             Controller.SpecialButton(Calculator.Function.special_OK);
                         }
                         break;
@@ -863,8 +863,8 @@ public class Controller : MonoBehaviour
         yield return new WaitForSeconds(3);
         lcd.StopGlow();
         if (finishedLevels >= 30)
-            DataManager.Achievement(DataManager.Achievements.Arcade_PieceOfAddition + (int)maxGenDifficulty);
-        int prevHighscore = DataManager.GetMaxArcadeLevels((int)maxGenDifficulty);
+            DataManager.Achievement(DataManager.Achievements.Arcade_PieceOfAddition + maxGenDifficulty);
+        int prevHighscore = DataManager.GetMaxArcadeLevels(maxGenDifficulty);
         if (finishedLevels > prevHighscore)
         {
             DataManager.SetMaxArcadeLevels(maxGenDifficulty, finishedLevels);

@@ -562,7 +562,7 @@ public static class DataManager
 	/// One slot per Count member, indexed by its int value. It is zeroed by GameStarted, LevelDone
 	/// and GameDone, so each count covers a single level.
 	/// </summary>
-	private static int[] counters = new int[6];
+	private static int[] counters = new int[(int)Count.TERMINATOR];
 	/// <summary>
 	/// Distinct wrong results, each with the Time.time it was first seen; entries are pruned after
 	/// 60 seconds.
@@ -636,7 +636,7 @@ public static class DataManager
 			// = Endless_Overachiever. The check repeats on every later solve, and Achievement only
 			// shows its message the first time.
 			if(GetTotalEndlessLevels(currentDifficulty) >= 25)
-				Achievement((Achievements)((int)Achievements.Endless_Rookie + currentDifficulty));
+				Achievement(Achievements.Endless_Rookie + currentDifficulty);
 		}
 		else if(Controller.gameType == Controller.GameType.CasualRegular)
 		{

@@ -148,7 +148,7 @@ public class HelpHUD : MonoBehaviour
 			return;
 		
 		// Random.Range with ints excludes the upper bound, so one of path colors 0–7 is picked.
-		LEDie.lightColor = PathControl.GetPathColor(UnityEngine.Random.Range(0, 8));
+		LEDie.lightColor = PathControl.GetPathColor(UnityEngine.Random.Range(0, PathControl.maxPaths));
 		thisobj.textObj.GetComponent<TextMesh>().text = str;
 		thisobj.show = true;
 	}

@@ -17,7 +17,7 @@ public class LEDie : MonoBehaviour {
 		backLightScale = backLight.localScale;
 		frontLightScale = frontLight.localScale;
 		
-		lightColor = PathControl.GetPathColor(Random.Range(0, 8));
+		lightColor = PathControl.GetPathColor(Random.Range(0, PathControl.maxPaths));
 	}
 	
 	void Update ()

@@ -42,19 +42,19 @@ public class LevelGenerator {
 		
 			if (difficulty >= 0)
 			{
-				KeyValuePair<int, GenConfig> item0 = new KeyValuePair<int, GenConfig> (80, new GenConfig () {
+				configs.Add (new KeyValuePair<int, GenConfig> (80, new GenConfig () {
 					digits = new int[] {2,1},
 					allowedOps = new Calculator.Function[] {Calculator.Function.add_op,Calculator.Function.sub_op},
-				});
-				KeyValuePair<int, GenConfig> item1 = new KeyValuePair<int, GenConfig> (80, new GenConfig () {
+				}));
+				configs.Add (new KeyValuePair<int, GenConfig> (80, new GenConfig () {
 					digits = new int[] {3},
 					allowedOps = new Calculator.Function[] {Calculator.Function.add_op,Calculator.Function.sub_op},
-				});
-				KeyValuePair<int, GenConfig> item2 = new KeyValuePair<int, GenConfig> (60, new GenConfig () {
+				}));
+				configs.Add (new KeyValuePair<int, GenConfig> (60, new GenConfig () {
 					digits = new int[] {0,2},
 					allowedOps = new Calculator.Function[] {Calculator.Function.add_op,Calculator.Function.sub_op},
-				});
-				KeyValuePair<int, GenConfig> item3 = new KeyValuePair<int, GenConfig> (25, new GenConfig () {
+				}));
+				configs.Add (new KeyValuePair<int, GenConfig> (25, new GenConfig () {
 					digits = new int[] {3},
 					allowedOps = new Calculator.Function[] {
 						Calculator.Function.mul_op,
@@ -62,16 +62,11 @@ public class LevelGenerator {
 						Calculator.Function.mul_op,
 						Calculator.Function.add_op,
 					},
-				});
-	
-				configs.Add (item0);
-				configs.Add (item1);
-				configs.Add (item2);
-				configs.Add (item3);
+				}));
 			}
 		
 			if (difficulty >= 1) {
-				KeyValuePair<int, GenConfig> item4 = new KeyValuePair<int, GenConfig> (150, new GenConfig () {
+				configs.Add (new KeyValuePair<int, GenConfig> (150, new GenConfig () {
 					digits = new int[] { 2, 1 },
 					allowedOps = new Calculator.Function[] { 
 						Calculator.Function.add_op, 
@@ -81,37 +76,30 @@ public class LevelGenerator {
 						Calculator.Function.mul_op,
 						Calculator.Function.div_op,
 					},
-				});
-				KeyValuePair<int, GenConfig> item5 = new KeyValuePair<int, GenConfig> (150, new GenConfig () {
+				}));
+				configs.Add (new KeyValuePair<int, GenConfig> (150, new GenConfig () {
 					digits = new int[] { 3, 1 },
 					allowedOps = new Calculator.Function[] { Calculator.Function.add_op, Calculator.Function.sub_op },
-				});
-		
-				configs.Add (item4);
-				configs.Add (item5);
+				}));
 			}
 		
 			if (difficulty >= 2) {
-				KeyValuePair<int, GenConfig> item6 = new KeyValuePair<int, GenConfig> (150, new GenConfig () {
+				configs.Add (new KeyValuePair<int, GenConfig> (150, new GenConfig () {
 					digits = new int[] { 4 },
 					allowedOps = new Calculator.Function[] { Calculator.Function.add_op, Calculator.Function.sub_op },
-				});
-				KeyValuePair<int, GenConfig> item7 = new KeyValuePair<int, GenConfig> (150, new GenConfig () {
+				}));
+				configs.Add (new KeyValuePair<int, GenConfig> (150, new GenConfig () {
 					digits = new int[] { 3, 1 },
 					allowedOps = new Calculator.Function[] { Calculator.Function.add_op, Calculator.Function.sub_op, Calculator.Function.mul_op},
-				});
-				KeyValuePair<int, GenConfig> item8 = new KeyValuePair<int, GenConfig> (150, new GenConfig () {
+				}));
+				configs.Add (new KeyValuePair<int, GenConfig> (150, new GenConfig () {
 					digits = new int[] { 3, 1 },
 					allowedOps = new Calculator.Function[] { Calculator.Function.add_op, Calculator.Function.sub_op, Calculator.Function.mul_op},
-				});
-	
-				configs.Add (item6);
-				configs.Add (item7);
-				configs.Add (item8);
+				}));
 			}
 		
 			if (difficulty >= 3) {
-				KeyValuePair<int, GenConfig> item9 = new KeyValuePair<int, GenConfig> (150, new GenConfig () {
+				configs.Add (new KeyValuePair<int, GenConfig> (150, new GenConfig () {
 					digits = new int[] { 4 },
 					allowedOps = new Calculator.Function[] { 
 						Calculator.Function.add_op, 
@@ -121,18 +109,15 @@ public class LevelGenerator {
 						, Calculator.Function.mul_op
 						, Calculator.Function.div_op
 					},
-				});
-				KeyValuePair<int, GenConfig> item10 = new KeyValuePair<int, GenConfig> (150, new GenConfig () {
+				}));
+				configs.Add (new KeyValuePair<int, GenConfig> (150, new GenConfig () {
 					digits = new int[] { 3, 2},
 					allowedOps = new Calculator.Function[] { Calculator.Function.add_op, Calculator.Function.sub_op, Calculator.Function.mul_op },
-				});
-		
-				configs.Add (item9);
-				configs.Add (item10);
+				}));
 			}
 		
 			if (difficulty >= 4) {
-				KeyValuePair<int, GenConfig> item11 = new KeyValuePair<int, GenConfig> (150, new GenConfig () {
+				configs.Add (new KeyValuePair<int, GenConfig> (150, new GenConfig () {
 					digits = new int[] { 3,3 },
 					allowedOps = new Calculator.Function[] { 
 						Calculator.Function.add_op, 
@@ -142,9 +127,7 @@ public class LevelGenerator {
 						Calculator.Function.mul_op,
 						Calculator.Function.div_op
 					},
-				});
-		
-				configs.Add (item11);
+				}));
 			}
 		
 			foreach (KeyValuePair<int, GenConfig> item in configs) {
@@ -283,11 +266,11 @@ public class LevelGenerator {
 						if (currentRand == Calculator.Function.mul_op || prevFunction == Calculator.Function.mul_op)
 							digitNum = 1;
 					
-						float digit = justDivided ?? (float)UnityEngine.Random.Range(digitNum == 1 ? 0 : (int)Mathf.Pow(10, digitNum - 1), (int)Mathf.Pow(10, digitNum));
+						float digit = justDivided ?? UnityEngine.Random.Range(digitNum == 1 ? 0 : (int)Mathf.Pow(10, digitNum - 1), (int)Mathf.Pow(10, digitNum));
 						justDivided = null;
 
 						if (currentRand == Calculator.Function.div_op) {
-							justDivided = (float)UnityEngine.Random.Range (1, 10);
+							justDivided = UnityEngine.Random.Range (1, 10);
 							digit *= justDivided ?? 1;
 						}
 
@@ -317,7 +300,7 @@ public class LevelGenerator {
 							if (chance < 0.1f) {
 								//mul
 								c = '*';
-								b = (int)PickDivisor((int)digit);
+								b = PickDivisor((int)digit);
 								a = digit / b;
 							
 								if (UnityEngine.Random.Range(0, 2) == 0) {
@@ -375,9 +358,7 @@ public class LevelGenerator {
 							inputFunc = Calculator.Function.rightP;
 						else {
 						//0 -> func:1, 1->func:2;
-							int char_digit = (int)currentExpr [0] - 48; //convert char to int
-							int func_digit = 1 + char_digit; 
-							inputFunc = (Calculator.Function)func_digit;
+							inputFunc = Calculator.Function.num0 + (currentExpr [0] - '0');
 						}
 						currentExpr = currentExpr.Substring (1);
 					} else {
@@ -428,7 +409,7 @@ public class LevelGenerator {
 				List<Calculator.Function> allowedOps2 = new List<Calculator.Function>();
 			
 				for (int i = 0; i < 10; i++)
-					allowedOps2.Add((Calculator.Function)(i + 1));
+					allowedOps2.Add(Calculator.Function.num0 + i);
 			
 				allowedOps2.AddRange(conf.allowedOps);
 			
