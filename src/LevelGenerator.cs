@@ -183,19 +183,19 @@ public class LevelGenerator {
 		{
 			// clone it...
 			{
-				GenConfig genConfigClone2 = conf;
+				GenConfig original = conf;
 				conf = new GenConfig ();
-				conf.allowedOps = (Calculator.Function[])genConfigClone2.allowedOps.Clone ();
-				conf.digits = (int[])genConfigClone2.digits.Clone ();
-				conf.drag = genConfigClone2.drag;
-				conf.fakePointProbability = genConfigClone2.fakePointProbability;
-				conf.maxFakeButtons = genConfigClone2.maxFakeButtons;
-				conf.maxFakePoints = genConfigClone2.maxFakePoints;
-				conf.maxParenthesis = genConfigClone2.maxParenthesis;
-				conf.maxPaths = genConfigClone2.maxPaths;
-				conf.parenthesisProbability = genConfigClone2.parenthesisProbability;
-				conf.press = genConfigClone2.press;
-				conf.reuse = genConfigClone2.reuse;
+				conf.allowedOps = (Calculator.Function[])original.allowedOps.Clone ();
+				conf.digits = (int[])original.digits.Clone ();
+				conf.drag = original.drag;
+				conf.fakePointProbability = original.fakePointProbability;
+				conf.maxFakeButtons = original.maxFakeButtons;
+				conf.maxFakePoints = original.maxFakePoints;
+				conf.maxParenthesis = original.maxParenthesis;
+				conf.maxPaths = original.maxPaths;
+				conf.parenthesisProbability = original.parenthesisProbability;
+				conf.press = original.press;
+				conf.reuse = original.reuse;
 				
 			}
 			
@@ -371,10 +371,10 @@ public class LevelGenerator {
 					path.Add (new PathRecord (x, y, Random.Range (0f, 1f) < 0.2f ? 
 					                          PathPoint.PathPointTypes.PressEmpty : PathPoint.PathPointTypes.PressFull, 0, currentPathID));
 				
-					int usePaID = -1;
+					int usePathID = -1;
 				
 					if (conf.maxPaths != 0 && Random.Range (0f, 1f) < 0.3f)
-						usePaID = currentPathID;
+						usePathID = currentPathID;
 						
 					
 					buttons [x, y] = new ButtonRecord (-1, -1, inputFunc, -1);
