@@ -7,7 +7,7 @@ using System.Text.RegularExpressions;
 using Xunit;
 
 // End-to-end: each test runs the Player program on one script and reads its screens or the prefs file.
-public class JobTests
+public class PlayerTests
 {
 	static readonly string[] Casual = { "wait 12", "click 0 0", "wait 3" };	// intro, main menu, Casual Mode
 	static readonly string[] Level1 = { "wait 12", "click 0 0", "wait 3", "click 0 0", "wait 6", "button Confirm" };	// New Game, help hidden
